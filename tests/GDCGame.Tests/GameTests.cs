@@ -224,8 +224,9 @@ namespace GDCGame.Tests
                 var centre = Positions(g).Last();
                 var speed = Velocities(g).Last().Y / 2000f;
                 var pixel = g.Screen()[Math.Min((int)centre.Y, 479) * 640 + (int)centre.X];
-                Assert.InRange(pixel.R, (int)(255 * Math.Min(speed, 1)) - 1, (int)(255 * Math.Min(speed, 1)) + 1);
-                Assert.InRange(pixel.G, (int)(255 * Math.Max(1 - speed, 0)) - 1, (int)(255 * Math.Max(1 - speed, 0)) + 1);
+                int red = (int)(255 * Math.Min(speed, 1)), green = (int)(255 * Math.Max(1 - speed, 0));
+                Assert.InRange(pixel.R, red - 1, red + 1);
+                Assert.InRange(pixel.G, green - 1, green + 1);
                 Assert.Equal(0, pixel.B);
                 return g.Updates > 250;
             }, g =>
