@@ -70,7 +70,10 @@ namespace GDCGame
         /// </summary>
         protected override void LoadContent()
         {
-            // Create a new SpriteBatch, which can be used to draw textures.
+            // Create a new SpriteBatch, which can be used to draw textures. Each restart reruns
+            // this through Initialize, so the old one is released first.
+            if (spriteBatch != null)
+                spriteBatch.Dispose();
             spriteBatch = new SpriteBatch(GraphicsDevice);
             sf = Content.Load<SpriteFont>("fps");
             loseStringSize = sf.MeasureString(loseString);

@@ -265,8 +265,10 @@ namespace GDCGame.Tests
             int lost = 0, restarted = 0;
             bool placed = false;
             Color[]? screen = null;
+            SpriteBatch? batch = null;
             Play(g =>
             {
+                batch ??= g.SpriteBatch;
                 if (!placed)
                     SetBlocks(g, (LaneFive, 300, 600));
                 placed = true;
@@ -282,6 +284,8 @@ namespace GDCGame.Tests
                     restarted = g.Updates;
                     Assert.Single(Positions(g));
                     Assert.Equal(new Vector2(LaneFive, 448), Player.Position);
+                    // The restart makes a new SpriteBatch and releases the lost round's.
+                    Assert.True(batch!.IsDisposed);
                 }
             });
             Assert.InRange(restarted - lost, 60, 61);
