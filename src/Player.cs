@@ -30,12 +30,12 @@ namespace GDCGame
         {
             // Both size and position are derived from the back buffer width, so the player is a
             // square one lane wide.
-            var height = game.GraphicsDevice.PresentationParameters.BackBufferWidth;
+            var screenWidth = game.GraphicsDevice.PresentationParameters.BackBufferWidth;
             var width = 0.1f * game.GraphicsDevice.PresentationParameters.BackBufferWidth;
             size = new Vector2(width, width);
             // Starts in the lane for key 6, at x = 352 for a 640 px width, and one half-lane (32
             // px) above the bottom edge.
-            position = new Vector2(height * 0.5f + 0.05f * height, game.GraphicsDevice.PresentationParameters.BackBufferHeight - 0.05f * height);
+            position = new Vector2(screenWidth * 0.5f + 0.05f * screenWidth, game.GraphicsDevice.PresentationParameters.BackBufferHeight - 0.05f * screenWidth);
             base.Initialize();
         }
 
