@@ -14,11 +14,11 @@ namespace GDCGame
     /// </summary>
     public class Game1 : Microsoft.Xna.Framework.Game
     {
+        const string loseString = "YOU LOSE!!!11!!!";
         /// <summary>
         /// Measured once in LoadContent so Draw can center the text on screen by using half its
         /// size as the origin.
         /// </summary>
-        const string loseString = "YOU LOSE!!!11!!!";
         Vector2 loseStringSize;
         GraphicsDeviceManager graphics;
         SpriteFont sf;
